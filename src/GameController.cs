@@ -333,7 +333,7 @@ public class GameController : MonoBehaviour
 
 		for (var i = 0; i < _lasers.Count; i++)
 		{
-			_lasers[i].IsOn = false;
+			_lasers[i].State = LaserState.Off;
 		}
 	}
 

@@ -1,0 +1,6 @@
+public enum TileType
+{
+    Block,
+    Laser,
+    Goal
+}
