@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -61,42 +60,40 @@ public static class Program
         var game = UnityEngine.Object.FindObjectOfType<GameController>();
         var mapController = UnityEngine.Object.FindObjectOfType<MapController>();
         var map = mapController.Map;
-        var status = new StringBuilder(FormattableString.Invariant($"t={Time.time:0}s scene {EngineHost.SceneIndex} | players"));
-        for (var i = 0; i < GameController.MaxPlayerCount && game.Players[i] != null; ++i)
-        {
-            var cell = game.Players[i].GetCell();
-            status.Append(game.GetPlayerAlive(i) ? $" {i + 1}:({cell.X},{cell.Y})" : $" {i + 1}:dead");
-        }
-        status.Append(" | team scores");
-        for (var i = 0; i < GameController.MaxPlayerCount; ++i)
-        {
-            status.Append(FormattableString.Invariant($" {game.GetPlayerWinProgress(i) * game.MaximumScore:0.00}"));
-        }
-        status.Append(" | lasers");
-        var board = new StringBuilder();
-        for (var y = map.Height - 1; y >= 0; --y)
+        var board = new char[map.Height, map.Width];
+        var lasers = "";
+        for (var row = 0; row < map.Height; ++row)
         {
             for (var x = 0; x < map.Width; ++x)
             {
-                var tile = map.GetTile(new Coordinate(x, y));
-                var player = Array.FindIndex(game.Players, p => p != null && p.gameObject.activeSelf && p.GetCell().X == x && p.GetCell().Y == y);
-                board.Append(player >= 0 ? (char)('1' + player) : tile == null ? '.'
-                    : tile.Type == TileType.Laser ? "^>v<"[tile.RotationCount]
-                    : tile.Type == TileType.Goal ? (char)('a' + tile.PlayerNumber)
-                    : tile.IsLocked ? '#' : 'B');
+                var tile = map.GetTile(new Coordinate(x, map.Height - 1 - row));
+                board[row, x] = tile == null ? '.' : tile.Type == TileType.Laser ? "^>v<"[tile.RotationCount]
+                    : tile.Type == TileType.Goal ? (char)('a' + tile.PlayerNumber) : tile.IsLocked ? '#' : 'B';
+                if (tile != null && tile.Type == TileType.Laser)
+                {
+                    lasers += " " + mapController.GetBlock(tile.Id).GetComponent<Laser>().State;
+                }
             }
-            board.AppendLine();
         }
-        for (var id = 0; id < map.Width * map.Height; ++id)
+
+        var status = FormattableString.Invariant($"t={Time.time:0}s scene {EngineHost.SceneIndex} | players");
+        for (var i = 0; i < game.PlayerCount; ++i)
         {
-            var laser = mapController.GetBlock(id)?.GetComponent<Laser>();
-            if (laser != null)
+            var cell = game.Players[i].GetCell();
+            status += game.GetPlayerAlive(i) ? $" {i + 1}:({cell.X},{cell.Y})" : $" {i + 1}:dead";
+            if (game.GetPlayerAlive(i))
             {
-                status.Append($" {laser.State}");
+                board[map.Height - 1 - cell.Y, cell.X] = (char)('1' + i);
             }
         }
-        status.Append(game.Overlay.activeSelf ? $" | overlay in team {Array.IndexOf(game.teamColors, game.GameOverText.color)}'s colour" : " | no overlay");
+        status += " | team scores" + string.Concat(Enumerable.Range(0, GameController.MaxPlayerCount)
+            .Select(team => FormattableString.Invariant($" {game.GetPlayerWinProgress(team) * game.MaximumScore:0.00}")));
+        status += " | lasers" + lasers + (game.Overlay.activeSelf
+            ? $" | overlay in team {Array.IndexOf(game.teamColors, game.GameOverText.color)}'s colour" : " | no overlay");
         Console.WriteLine(status);
-        Console.Write(board);
+        for (var row = 0; row < map.Height; ++row)
+        {
+            Console.WriteLine(string.Concat(Enumerable.Range(0, map.Width).Select(x => board[row, x])));
+        }
     }
 }

@@ -66,20 +66,12 @@ public struct Vector3
 
 public struct Quaternion
 {
-    public float x;
-    public float y;
-    public float z;
-    public float w;
+    readonly Numerics.Quaternion N;
 
     Quaternion(Numerics.Quaternion q)
     {
-        x = q.X;
-        y = q.Y;
-        z = q.Z;
-        w = q.W;
+        N = q;
     }
-
-    Numerics.Quaternion N => new Numerics.Quaternion(x, y, z, w);
 
     public static Quaternion identity => new Quaternion(Numerics.Quaternion.Identity);
 
@@ -112,10 +104,10 @@ public struct Quaternion
 
 public struct Color
 {
-    public float r;
-    public float g;
-    public float b;
-    public float a;
+    internal float r;
+    internal float g;
+    internal float b;
+    internal float a;
 
     public Color(float r, float g, float b, float a = 1)
     {

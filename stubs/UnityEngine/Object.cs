@@ -127,7 +127,7 @@ public class GameObject : Object
 
     public bool activeSelf => _active;
 
-    public bool activeInHierarchy => _active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
+    internal bool activeInHierarchy => _active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
     public void SetActive(bool value)
     {
@@ -199,7 +199,7 @@ public class Transform : Component
     public Vector3 localPosition { get; set; }
 
     [field: SerializeField]
-    public Quaternion localRotation { get; set; } = Quaternion.identity;
+    internal Quaternion localRotation { get; set; } = Quaternion.identity;
 
     [field: SerializeField]
     public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
