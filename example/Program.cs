@@ -67,7 +67,7 @@ public static class Program
             for (var x = 0; x < map.Width; ++x)
             {
                 var tile = map.GetTile(new Coordinate(x, map.Height - 1 - row));
-                board[row, x] = tile == null ? '.' : tile.Type == TileType.Laser ? "^>v<"[tile.RotationCount]
+                board[row, x] = tile == null ? '.' : tile.Type == TileType.Laser ? MapController.LaserSymbols[tile.RotationCount]
                     : tile.Type == TileType.Goal ? (char)('a' + tile.PlayerNumber) : tile.IsLocked ? '#' : 'B';
                 if (tile != null && tile.Type == TileType.Laser)
                 {
@@ -80,11 +80,13 @@ public static class Program
         for (var i = 0; i < game.PlayerCount; ++i)
         {
             var cell = game.Players[i].GetCell();
-            status += game.GetPlayerAlive(i) ? $" {i + 1}:({cell.X},{cell.Y})" : $" {i + 1}:dead";
-            if (game.GetPlayerAlive(i))
+            if (!game.GetPlayerAlive(i))
             {
-                board[map.Height - 1 - cell.Y, cell.X] = (char)('1' + i);
+                status += $" {i + 1}:dead";
+                continue;
             }
+            status += $" {i + 1}:({cell.X},{cell.Y})";
+            board[map.Height - 1 - cell.Y, cell.X] = (char)('1' + i);
         }
         status += " | team scores" + string.Concat(Enumerable.Range(0, GameController.MaxPlayerCount)
             .Select(team => FormattableString.Invariant($" {game.GetPlayerWinProgress(team) * game.MaximumScore:0.00}")));

@@ -9,7 +9,7 @@ public class MapController : MonoBehaviour
     /// The cell one step away in each direction, indexed by rotation count: up, right, down, left.
     /// </summary>
     static readonly Coordinate[] Directions = { new Coordinate(0, 1), new Coordinate(1, 0), new Coordinate(0, -1), new Coordinate(-1, 0) };
-    const string LaserSymbols = "^>v<";
+    public const string LaserSymbols = "^>v<";
 
     [Header("Level")]
     public TextAsset Level;

@@ -117,11 +117,12 @@ public class Player : MonoBehaviour
     void MoveTile(MoveType moveType)
     {
         var cell = MapController.GetNeighbour(_cell, _facing);
-        if (!_mapController.IsInside(cell) || _mapController.Map.GetTile(cell) == null)
+        var tile = _mapController.IsInside(cell) ? _mapController.Map.GetTile(cell) : null;
+        if (tile == null)
         {
             return;
         }
-        var block = _mapController.GetBlock(_mapController.Map.GetTile(cell).Id);
+        var block = _mapController.GetBlock(tile.Id);
         if (block.GetCanMove(moveType, _playerNumber))
         {
             block.StartMove(moveType, _playerNumber);
