@@ -123,8 +123,8 @@ public class AudioPlayer : MonoBehaviour
 
         instance.Play();
         // Waiting the clip length counts from when playback starts, so any delay is added on top;
-        // WaitForSeconds is scaled time, while clip length is real audio time.
-        yield return new WaitForSeconds(instance.clip.length);
+        // the clip plays in real time and lasts its length divided by the pitch.
+        yield return new WaitForSecondsRealtime(instance.clip.length / instance.pitch);
         Repool(instance);
     }
 

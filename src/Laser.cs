@@ -63,6 +63,7 @@ public class Laser : MonoBehaviour
                     // Damage is per second, scaled to one fixed step.
                     player.LaserDamage(Damage * Time.fixedDeltaTime);
                     PlayAudio(BurnAudioSource, _path[hit.Length - 1]);
+                    StopAudio(OrbHitAudioSource);
                     ResetColor();
                     break;
 

@@ -55,11 +55,14 @@ public class JobTests
         Assert.Equal(new Vector3(6, 5, 0), player.transform.position);
 
         var block = Play.Map.GetBlock(Play.Tile(6, 4).Id);
+        Play.Map.TurnAudio.MinPitch = Play.Map.TurnAudio.MaxPitch = 0.5f;
         Play.Press(1, "RotateClockwise");
         Assert.Equal(1, Play.Tile(6, 4).RotationCount);
         Assert.Contains(block.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip == Play.Map.TurnAudio.Clips[0]);
 
         Play.Steps(25);
+        // At half pitch the turn sound lasts twice its clip's length.
+        Assert.Contains(block.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip == Play.Map.TurnAudio.Clips[0]);
         Play.Hold(1, "Vertical", -1, 1);
         Assert.Same(block, Play.Map.GetBlock(Play.Tile(6, 3).Id));
         Assert.Contains(block.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip == Play.Map.MoveAudio.Clips[0]);

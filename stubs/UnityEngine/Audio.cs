@@ -37,7 +37,7 @@ public class AudioSource : Behaviour
     /// <summary>
     /// From Play or the scheduled time until the clip ends, or until Stop for a loop.
     /// </summary>
-    public bool isPlaying => _playing && (loop || AudioSettings.dspTime < _startTime + clip.length);
+    public bool isPlaying => _playing && (loop || AudioSettings.dspTime < _startTime + clip.length / pitch);
 
     public void Play() => PlayScheduled(AudioSettings.dspTime);
 

@@ -196,6 +196,12 @@ public class WaitForSeconds
     public WaitForSeconds(float seconds) => Seconds = seconds;
 }
 
+// There is no time scale here, so real time runs with game time.
+public class WaitForSecondsRealtime : WaitForSeconds
+{
+    public WaitForSecondsRealtime(float seconds) : base(seconds) { }
+}
+
 public class HeaderAttribute : Attribute
 {
     public HeaderAttribute(string header)
