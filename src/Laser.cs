@@ -71,8 +71,7 @@ public class Laser : MonoBehaviour
                     // The laser adds fixedDeltaTime per step, so the score counts in seconds of
                     // goal contact.
                     _gameController.IncreaseScore(hit.HitPlayerNumber, Time.fixedDeltaTime);
-                    // Lerp with t = 0 returns the team colour unchanged.
-                    SetColor(Color.Lerp(_gameController.teamColors[hit.HitPlayerNumber], Color.white, 1.0f * 0));
+                    SetColor(_gameController.teamColors[hit.HitPlayerNumber]);
                     targetWidth = _width * 2;
                     SetSpeed(2.0f);
                     PlayAudio(OrbHitAudioSource, _path[hit.Length - 1]);

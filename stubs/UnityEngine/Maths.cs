@@ -118,12 +118,6 @@ public struct Color
     }
 
     public static Color white => new Color(1, 1, 1);
-
-    public static Color Lerp(Color a, Color b, float t)
-    {
-        t = Mathf.Clamp01(t);
-        return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-    }
 }
 
 public static class Mathf
