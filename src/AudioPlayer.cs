@@ -49,7 +49,7 @@ public class AudioPlayer : MonoBehaviour
 		// exist at a time.
 		if (Instance != null)
 		{
-			throw new InvalidOperationException("AudioManager already exists");
+			throw new InvalidOperationException("AudioPlayer already exists");
 		}
 		Instance = this;
 
